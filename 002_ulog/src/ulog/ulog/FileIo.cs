@@ -40,6 +40,7 @@ namespace ulog {
         }
 
         private int openFileDetail(short mode, string fileName) {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             Encoding enc = Encoding.GetEncoding("Shift-JIS");
             try {
                 switch (mode) {
