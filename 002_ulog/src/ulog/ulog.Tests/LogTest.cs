@@ -5,8 +5,6 @@ using System.Reflection;
 using System.Text;
 using Xunit;
 
-using ulog;
-
 namespace ulog.Tests {
     // Log クラスのテスト
     public class LogTest : IDisposable {
