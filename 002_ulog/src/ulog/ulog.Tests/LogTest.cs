@@ -74,11 +74,12 @@ namespace ulog.Tests {
         }
 
         [Fact]
-        public void MissingFolderWritesNothing() {
+        public void MissingFolderReturnsErrorAndWritesNothing() {
             Log lo = newLog(string.Empty);
             lo.LogPath = Path.Combine(_Dir, "none", "tmp");
-            lo.PutStart("書けない");
 
+            Assert.Equal(Error.SYS_ERROR, lo.PutStart("書けない"));
+            Assert.NotEmpty(lo.Message);
             Assert.Empty(Directory.GetFileSystemEntries(_Dir));
         }
 

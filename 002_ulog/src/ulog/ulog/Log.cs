@@ -147,7 +147,11 @@ namespace ulog {
 
                 // ログ出力
                 FileIo fio = new FileIo();
-                fio.OpenFileWriteAdd(_LogPath + "\\" + _LogFileName);
+                int ret = fio.OpenFileWriteAdd(_LogPath + "\\" + _LogFileName);
+                if (ret != Error.NORMAL) {
+                    _Message = fio.Message;
+                    return ret;
+                }
                 fio.WriteFile(makeMessageLine(getMark(logType), category, banner, message));
                 fio.CloseFile();
             }
