@@ -135,6 +135,7 @@ namespace ulog {
                 MethodBase method;
                 string category;
                 string banner;
+                int retValue;
 
                 // 呼び出し元のクラス名取得
                 sFrame = sTrace.GetFrame(2);
@@ -147,10 +148,10 @@ namespace ulog {
 
                 // ログ出力
                 FileIo fio = new FileIo();
-                int ret = fio.OpenFileWriteAdd(_LogPath + "\\" + _LogFileName);
-                if (ret != Error.NORMAL) {
+                retValue = fio.OpenFileWriteAdd(_LogPath + "\\" + _LogFileName);
+                if (retValue != Error.NORMAL) {
                     _Message = fio.Message;
-                    return ret;
+                    return retValue;
                 }
                 fio.WriteFile(makeMessageLine(getMark(logType), category, banner, message));
                 fio.CloseFile();
