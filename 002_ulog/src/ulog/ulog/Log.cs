@@ -133,18 +133,18 @@ namespace ulog {
                 StackTrace sTrace = new StackTrace();
                 StackFrame sFrame;
                 MethodBase method;
-                string category;
-                string banner;
+                string className;
+                string methodName;
                 int retValue;
 
                 // 呼び出し元のクラス名取得
                 sFrame = sTrace.GetFrame(2);
-                category = sFrame.GetMethod().DeclaringType.Name;
+                className = sFrame.GetMethod().DeclaringType.Name;
 
                 // 呼び出し元の関数名取得
                 sFrame = new StackFrame(2);
                 method = sFrame.GetMethod();
-                banner = method.ToString();
+                methodName = method.ToString();
 
                 // ログ出力
                 FileIo fio = new FileIo();
@@ -153,7 +153,7 @@ namespace ulog {
                     _Message = fio.Message;
                     return retValue;
                 }
-                fio.WriteFile(makeMessageLine(getMark(logType), category, banner, message));
+                fio.WriteFile(makeMessageLine(getMark(logType), className, methodName, message));
                 fio.CloseFile();
             }
             catch(Exception ex) {
